@@ -571,7 +571,7 @@ namespace TM_OPC
 				{
 					// Loop through the entries.
 
-					int iptr = pBuf.ToInt32();
+					long iptr = pBuf.ToInt64();
 					for (int i = 0 ; i < entriesRead ; i++)
 					{
 						// Entries are laid out back to back, so each one starts
