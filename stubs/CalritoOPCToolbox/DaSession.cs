@@ -14,17 +14,13 @@ namespace Calrito.OPCToolbox.Client
         private readonly string m_url;
         private readonly List<DaAddressSpaceElement> m_elements = new List<DaAddressSpaceElement>();
         private readonly List<KeyValuePair<string, DaProperty>> m_properties = new List<KeyValuePair<string, DaProperty>>();
-        private bool m_connected;
 
         public DaSession(string url)
         {
             m_url = url;
         }
 
-        internal bool Connected
-        {
-            get { return m_connected; }
-        }
+        internal bool Connected { get; private set; }
 
         /// <summary>
         /// Connects to "opcda://host/ProgId" when the host is this machine and the server's file
@@ -59,13 +55,13 @@ namespace Calrito.OPCToolbox.Client
                             levels[i], string.Join(".", levels, 0, i + 1));
                 }
             }
-            m_connected = true;
+            Connected = true;
             return ResultCode.S_OK;
         }
 
         public void Disconnect()
         {
-            m_connected = false;
+            Connected = false;
         }
 
         private void AddElement(EnumAddressSpaceElementType type, string name, string itemId)
