@@ -173,6 +173,7 @@ namespace TM_OPC
 
 					//Open dialog
 					Dialog.ShowDialog();
+					Dialog.Dispose();
 
 
 					// Terminate runs only after the modal dialog has closed, because the dialog

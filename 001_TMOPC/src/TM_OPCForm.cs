@@ -37,7 +37,7 @@ namespace TM_OPC
             ref int totalentries,   // from API
             SV_101_TYPES servertype,    // user value
             [MarshalAs(UnmanagedType.LPWStr)]string domain,     // var
-            int resume_handle   // to 0
+            ref int resume_handle   // to 0
             );
         [DllImport("netapi32.dll")]
         static extern int NetApiBufferFree(
@@ -546,11 +546,11 @@ namespace TM_OPC
 		/// </summary>
 		private static ArrayList GetServerList(SV_101_TYPES ServerType, string domain)
 		{
-			int entriesRead = 0, totalEntries = 0;
+			int entriesRead = 0, totalEntries = 0, resumeHandle = 0;
 			ArrayList serverInfo = new ArrayList();
 
-			// Each pass asks for the whole list (prefmaxlen -1). The loop repeats only while fewer
-			// entries were read than exist and at least one was read.
+			// Each pass asks for the rest of the list (prefmaxlen -1) from the resume handle. The loop
+			// repeats only while fewer entries were read than exist and at least one was read.
 			do 
 			{
 				// Assume local computer
@@ -564,7 +564,7 @@ namespace TM_OPC
 							ref totalEntries,
 							ServerType,
 							domain,
-							0);
+							ref resumeHandle);
 				// Entries are read even on ERROR_MORE_DATA or any status that still returned
 				// entries.
 				if (retval == ERROR_SUCCESS || retval == ERROR_MORE_DATA || entriesRead > 0)

@@ -29,7 +29,7 @@ static int equals_ignore_case(const uint16_t *wide, const char *text)
 }
 
 int NetServerEnum(const uint16_t *servername, int level, void **bufptr, int prefmaxlen,
-	int *entriesread, int *totalentries, uint32_t servertype, const uint16_t *domain, int resume_handle)
+	int *entriesread, int *totalentries, uint32_t servertype, const uint16_t *domain, int *resume_handle)
 {
 	char name[256] = "";
 	SERVER_INFO_101 *info;
