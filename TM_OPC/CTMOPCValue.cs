@@ -44,34 +44,34 @@ namespace TM_OPC
                             malChannel.BinaryMax = 1d;
                             break;
                         case DataType.U8:
-                            malChannel.BinaryMin = (double)byte.MinValue;
-                            malChannel.BinaryMax = (double)byte.MaxValue;
+                            malChannel.BinaryMin = byte.MinValue;
+                            malChannel.BinaryMax = byte.MaxValue;
                             break;
                         case DataType.U16:
-                            malChannel.BinaryMin = (double)ushort.MinValue;
-                            malChannel.BinaryMax = (double)ushort.MaxValue;
+                            malChannel.BinaryMin = ushort.MinValue;
+                            malChannel.BinaryMax = ushort.MaxValue;
                             break;
                         // Gives 0 to 4294967295; every 32-bit limit fits a double exactly.
                         case DataType.U32:
-                            malChannel.BinaryMin = (double)uint.MinValue;
-                            malChannel.BinaryMax = (double)uint.MaxValue;
+                            malChannel.BinaryMin = uint.MinValue;
+                            malChannel.BinaryMax = uint.MaxValue;
                             break;
                         case DataType.S8:
-                            malChannel.BinaryMin = (double)sbyte.MinValue;
-                            malChannel.BinaryMax = (double)sbyte.MaxValue;
+                            malChannel.BinaryMin = sbyte.MinValue;
+                            malChannel.BinaryMax = sbyte.MaxValue;
                             break;
                         case DataType.S16:
-                            malChannel.BinaryMin = (double)short.MinValue;
-                            malChannel.BinaryMax = (double)short.MaxValue;
+                            malChannel.BinaryMin = short.MinValue;
+                            malChannel.BinaryMax = short.MaxValue;
                             break;
                         case DataType.S32:
-                            malChannel.BinaryMin = (double)int.MinValue;
-                            malChannel.BinaryMax = (double)int.MaxValue;
+                            malChannel.BinaryMin = int.MinValue;
+                            malChannel.BinaryMax = int.MaxValue;
                             break;
                         // Roughly -3.4e38 to 3.4e38, the full float range.
                         case DataType.R32:
-                            malChannel.BinaryMin = (double)float.MinValue;
-                            malChannel.BinaryMax = (double)float.MaxValue;
+                            malChannel.BinaryMin = float.MinValue;
+                            malChannel.BinaryMax = float.MaxValue;
                             break;
                         // Unlisted types, String among them, keep their previous raw limits.
                         default:
@@ -93,10 +93,8 @@ namespace TM_OPC
                         // had.
                         if (dataType.Equals(DataType.String))
                         {
-                            {
-                                malChannel.DataSize = 200;
-                                malChannel.UseNoValueValueAsDefaultValue = true;
-                            }
+                            malChannel.DataSize = 200;
+                            malChannel.UseNoValueValueAsDefaultValue = true;
                         }
                         else
                         {

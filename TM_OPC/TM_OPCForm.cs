@@ -290,8 +290,7 @@ namespace TM_OPC
 					client=null;
 					return;
 				}
-				TM_OPCForm enumForm=new TM_OPCForm( proc );
-				Application.Run(enumForm);
+				Application.Run(new TM_OPCForm( proc ));
 				client.Terminate();
 				client=null;
 			}
@@ -318,14 +317,12 @@ namespace TM_OPC
 			// Which builder runs depends only on the expanded node's depth and the text of its
 			// ancestors "Local" and "Remote". Renaming or nesting those roots changes the routing.
 			tvServers.Cursor = Cursors.WaitCursor;
-			string szServer = null;
 
 			// branches local host
 			if (e.Node.Text.Equals("Local"))
 
 			{
-				szServer = "localhost";
-				CreateBrowseTree(szServer,EnumOPCSpecification.DA30,e.Node);
+				CreateBrowseTree("localhost",EnumOPCSpecification.DA30,e.Node);
 			}
 
 			// Expanding a server ProgId directly under "Local" connects to it. Its Tag holds the
@@ -377,8 +374,7 @@ namespace TM_OPC
 					if(e.Node.Parent.Parent.Text.Trim().Equals("Remote"))
 
 					{
-						szServer = e.Node.Text.ToLower();
-						CreateBrowseTree(szServer,EnumOPCSpecification.DA30,e.Node);
+						CreateBrowseTree(e.Node.Text.ToLower(),EnumOPCSpecification.DA30,e.Node);
 					}
 
 					// Under "Remote" a depth-4 node is a server ProgId and is connected. Any other
@@ -477,10 +473,9 @@ namespace TM_OPC
 				textInfo.AppendText("Value          : " + lNode.Name + Environment.NewLine);
 				// The cast throws if the node is not a channel. The catch then shows the error
 				// after the name lines are already written.
-				Mal.IMalChannel malChannel = (Mal.IMalChannel)(Mal.IMalPacket)lNode;
-				DataType dataType = malChannel.DataType;
+				Mal.IMalChannel malChannel = (Mal.IMalChannel)lNode;
 				textInfo.AppendText("Data Type      : ");
-				switch(dataType)
+				switch(malChannel.DataType)
 				{
 					case DataType.BIT:
 						textInfo.AppendText("BIT");
@@ -515,7 +510,7 @@ namespace TM_OPC
 					default:
 						textInfo.AppendText("Not supported");
 						break;
-				};
+				}
 				textInfo.AppendText(Environment.NewLine);
 				textInfo.AppendText("Data Direction : ");
 				switch(malChannel.DataDirection)
@@ -723,8 +718,7 @@ namespace TM_OPC
 			// connecting to the URL in i_oNode.Tag. On a non-zero result the method returns and
 			// the placeholder child stays.
 			m_opcClient.Terminate();
-			int returnedResult = m_opcClient.InitializeDaObjects(i_oNode.Tag.ToString());
-			if(returnedResult != 0 ) return;
+			if(m_opcClient.InitializeDaObjects(i_oNode.Tag.ToString()) != 0 ) return;
 
 			m_executionOptions=m_opcClient.GetExecutionOptions();
 			m_session = m_opcClient.GetSession();

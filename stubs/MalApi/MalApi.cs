@@ -49,11 +49,7 @@ namespace IPETRONIK.IPEmotion.Acquisition.MalApi
         void AddPopupMessage(StatusType status, string message);
     }
 
-    public interface IMalPacket : IMalNode
-    {
-    }
-
-    public interface IMalChannel : IMalPacket
+    public interface IMalChannel : IMalNode
     {
         double BinaryMin { get; set; }
         double BinaryMax { get; set; }
