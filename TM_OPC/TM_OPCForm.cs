@@ -690,11 +690,11 @@ namespace TM_OPC
 		private void CreateMainTree()
 		{
 			// Local Host
-			TreeNode nodeLocale = new TreeNode ("Local",1,1);
-			tvServers.Nodes.Add (nodeLocale);
+			TreeNode nodeLocal = new TreeNode ("Local",1,1);
+			tvServers.Nodes.Add (nodeLocal);
 			// The empty child makes "Local" expandable. It is replaced by the server browse on
 			// every expand.
-			nodeLocale.Nodes.Add (new TreeNode ("",1,1));
+			nodeLocal.Nodes.Add (new TreeNode ("",1,1));
             // remote hosts
 			TreeNode remote = new TreeNode ("Remote",6,6);
 			tvServers.Nodes.Add (remote);
@@ -725,45 +725,45 @@ namespace TM_OPC
 
 			// An element with empty name, ID and path stands for the root of the server's address
 			// space.
-			DaAddressSpaceElement espaceElement=new DaAddressSpaceElement(EnumAddressSpaceElementType.BRANCH,String.Empty,
+			DaAddressSpaceElement addressSpaceElement=new DaAddressSpaceElement(EnumAddressSpaceElementType.BRANCH,String.Empty,
 																	String.Empty,String.Empty,0,
 																	null);
-			espaceElement.Session=m_session;
-			DaAddressSpaceElement[] espaceElements=null;
+			addressSpaceElement.Session=m_session;
+			DaAddressSpaceElement[] addressSpaceElements=null;
 			DaAddressSpaceElementBrowseOptions browseOptions=new DaAddressSpaceElementBrowseOptions();
 
 			// add Branches
 			browseOptions.ElementTypeFilter=EnumAddressSpaceElementType.BRANCH;
 			// Children are cleared only after the connection succeeded.
 			i_oNode.Nodes.Clear();
-			if(ResultCode.SUCCEEDED(espaceElement.Browse(browseOptions,
-												ref espaceElements,
+			if(ResultCode.SUCCEEDED(addressSpaceElement.Browse(browseOptions,
+												ref addressSpaceElements,
 												m_executionOptions)))
 			{
-				if(espaceElements!=null)
+				if(addressSpaceElements!=null)
 				{
-					for(int i=0;i<espaceElements.Length;i++)
+					for(int i=0;i<addressSpaceElements.Length;i++)
 					{
-						TreeNode node=new TreeNode(espaceElements[i].Name, 4, 4);
-						node.Tag=espaceElements[i];
+						TreeNode node=new TreeNode(addressSpaceElements[i].Name, 4, 4);
+						node.Tag=addressSpaceElements[i];
 						i_oNode.Nodes.Add(node);
 					}
 				}
 			}
 
 			// add normal Leaves
-			espaceElements=null;
+			addressSpaceElements=null;
 			browseOptions.ElementTypeFilter=EnumAddressSpaceElementType.LEAF;
-			if(ResultCode.SUCCEEDED(espaceElement.Browse(browseOptions,
-												ref espaceElements,
+			if(ResultCode.SUCCEEDED(addressSpaceElement.Browse(browseOptions,
+												ref addressSpaceElements,
 												m_executionOptions)))
 			{
-				if(espaceElements!=null)
+				if(addressSpaceElements!=null)
 				{
-					for(int i=0;i<espaceElements.Length;i++)
+					for(int i=0;i<addressSpaceElements.Length;i++)
 					{
-						TreeNode node=new TreeNode(espaceElements[i].Name, 7, 7);
-						node.Tag=espaceElements[i];
+						TreeNode node=new TreeNode(addressSpaceElements[i].Name, 7, 7);
+						node.Tag=addressSpaceElements[i];
 						i_oNode.Nodes.Add(node);
 					}
 				}
@@ -772,7 +772,7 @@ namespace TM_OPC
 			// add status ItemIDs
 			DaProperty [] properties=null;
 			m_propertyGetOptions.WhatPropertyData=EnumPropertyData.NONE;
-			if(ResultCode.SUCCEEDED(espaceElement.GetDaProperties(m_propertyGetOptions,
+			if(ResultCode.SUCCEEDED(addressSpaceElement.GetDaProperties(m_propertyGetOptions,
 											out properties,
 											m_executionOptions)))
 			{
@@ -794,14 +794,13 @@ namespace TM_OPC
 		/// <summary>
 		/// create a new node tree with browsed OPC-Servers
 		/// </summary>
-		private void CreateBrowseTree(string ipAddress,EnumOPCSpecification specification,TreeNode parent)
+		private void CreateBrowseTree(string hostName,EnumOPCSpecification specification,TreeNode parent)
 		{
             try
             {
                 parent.Nodes.Clear();
-                // ipAddress is a host name here, "localhost" or a workstation name taken from the
-                // tree.
-                ServerBrowser browser = new ServerBrowser(ipAddress);
+                // hostName is "localhost" or a workstation name taken from the tree.
+                ServerBrowser browser = new ServerBrowser(hostName);
                 ServerBrowserData[] data = null;
                 if (ResultCode.SUCCEEDED(browser.Browse(specification, EnumServerBrowserData.ALL, out data, m_executionOptions)))
                 {
