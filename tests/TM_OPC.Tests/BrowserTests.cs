@@ -10,7 +10,7 @@ using static TM_OPC.Tests.Windows;
 namespace TM_OPC.Tests
 {
     /// <summary>
-    /// The stand-alone browser (jobs 1 to 3), started through its own Main.
+    /// The stand-alone browser, started through its own Main.
     /// </summary>
     public class BrowserTests : IDisposable
     {

@@ -11,7 +11,7 @@ using static TM_OPC.Tests.Windows;
 namespace TM_OPC.Tests
 {
     /// <summary>
-    /// The plug-in's classes joined to host nodes as the host joins them (jobs 4 to 7).
+    /// The plug-in's classes joined to host nodes as the host joins them.
     /// </summary>
     public class PlugInTests
     {

@@ -4,7 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
 
-// The jobs share the plug-in's static state (client, configuration, licence) and one display.
+// The tests share the plug-in's static state (client, configuration, licence) and one display.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TM_OPC.Tests
